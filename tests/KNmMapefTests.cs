@@ -1,0 +1,178 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.ServiceModel;
+using KNmMapefBD;
+using Xunit;
+
+// Each test drives KNmMapef as the Delphi client does, against the stand-in app server on a free loopback port.
+public class KNmMapefTests : IDisposable
+{
+    const string Inactivity = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+    readonly string port;
+    readonly KNmMapef client = new KNmMapef();
+    readonly Midas.IAppServer appServer;
+    ServiceHost host;
+    object ownerData;
+    int errorCount, recsOut;
+
+    public KNmMapefTests()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+        listener.Stop();
+        host = AppServer.Program.Open(port);
+        client.Set_Appserver("localhost", port);
+        appServer = client;
+    }
+
+    public void Dispose()
+    {
+        host.Abort();
+    }
+
+    int Login(string user)
+    {
+        object reply;
+        string error;
+        return client.ProgramLogin(new object[] { user }, out reply, out error);
+    }
+
+    void RestartServer()
+    {
+        host.Abort();
+        host = AppServer.Program.Open(port);
+    }
+
+    object GetRecords(string provider, string commandText, object parameters)
+    {
+        return appServer.AS_GetRecords(provider, -1, out recsOut, 0, commandText, ref parameters, ref ownerData);
+    }
+
+    [Fact]
+    public void Job1_LogsInWithTheServersReply()
+    {
+        object reply;
+        string error;
+        Assert.Equal(0, client.ProgramLogin(new object[] { "ana" }, out reply, out error));
+        Assert.Equal(new object[] { "Welcome ana", 1 }, reply);
+    }
+
+    [Fact]
+    public void Job1_LoginAfterTheServerHasGoneGivesZeroAndTheError()
+    {
+        Login("ana");
+        host.Abort();
+        object reply;
+        string error;
+        Assert.Equal(0, client.ProgramLogin(new object[] { "ana" }, out reply, out error));
+        Assert.Equal(0, reply);
+        Assert.NotEmpty(error);
+    }
+
+    [Fact]
+    public void Job2_ReadsThroughAProvider()
+    {
+        Login("ana");
+        appServer.AS_ApplyUpdates("LEER", new object[] { 1, "Ana" }, 0, out errorCount, ref ownerData);
+        Assert.Equal(new object[] { new object[] { 1, "Ana" } }, GetRecords("LEER", "select", new object[] { "p", 1 }));
+        Assert.Equal(1, recsOut);
+        Assert.Contains("LEER", (string)appServer.AS_GetProviderNames());
+        Assert.Equal(new object[] { "p", 1 }, appServer.AS_GetParams("LEER", ref ownerData));
+        Assert.Equal(new object[] { 7 }, appServer.AS_RowRequest("LEER", new object[] { 7 }, 0, ref ownerData));
+        Assert.Equal(new object[] { "d" }, appServer.AS_DataRequest("LEER", new object[] { "d" }));
+    }
+
+    [Fact]
+    public void Job2_ArgumentsAreShapedForTheServer()
+    {
+        Login("ana");
+        appServer.AS_ApplyUpdates("REGLAS", "r", 0, out errorCount, ref ownerData);
+        GetRecords("REGLAS", "select", 5);
+        Assert.Equal(new object[] { 5 }, appServer.AS_GetParams("REGLAS", ref ownerData));
+        GetRecords("REGLAS", null, DBNull.Value);
+        Assert.Equal(new object[] { "" }, appServer.AS_GetParams("REGLAS", ref ownerData));
+        Assert.Equal(new object[] { "" }, appServer.AS_DataRequest("REGLAS", DBNull.Value));
+        object output;
+        Assert.Equal(1, client.Generic(DBNull.Value, out output));
+        Assert.Equal(new object[] { "" }, output);
+    }
+
+    [Fact]
+    public void Job3_WritesThroughAProvider()
+    {
+        Login("ana");
+        Assert.Equal(DBNull.Value, appServer.AS_ApplyUpdates("ESCRIBIR", new object[] { 1, "Ana" }, 0, out errorCount, ref ownerData));
+        Assert.Equal(0, errorCount);
+        appServer.AS_ApplyUpdates("ESCRIBIR", new object[] { 2, "Luis" }, 0, out errorCount, ref ownerData);
+        Assert.Equal(new object[] { new object[] { 1, "Ana" }, new object[] { 2, "Luis" } }, GetRecords("ESCRIBIR", "", DBNull.Value));
+        object parameters = new object[] { new object[] { "p", 1 } };
+        appServer.AS_Execute("ESCRIBIR", "update", ref parameters, ref ownerData);
+        Assert.Equal(new object[] { new object[] { "p", 1 } }, appServer.AS_GetParams("ESCRIBIR", ref ownerData));
+    }
+
+    [Fact]
+    public void Job4_CallsTheKactusOperations()
+    {
+        Login("ana");
+        object output;
+        Assert.Equal(2, client.Generic(new object[] { "a", "b" }, out output));
+        Assert.Equal(new object[] { "a", "b" }, output);
+        Assert.InRange(client.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+        client.ActualizarSalidas("NOM");
+        client.BuscarPathProgramaArreglo(new object[] { "NOM" }, "", "A", "ana", out output);
+        Assert.Equal(new object[] { "ana/NOM" }, output);
+        Assert.Equal(2, client.GenerarRMT(new object[] { 1, 2 }));
+        client.AsignaEmpresa(new object[] { 1 });
+    }
+
+    [Fact]
+    public void Job5_RunsSqlOnTheServer()
+    {
+        Login("ana");
+        object output;
+        string error;
+        Assert.Equal(0, client.EjecutarSQL(new object[] { "select 1" }, out output, out error));
+        Assert.Equal(new object[] { "select 1" }, output);
+    }
+
+    [Fact]
+    public void Job6_ReconnectsAndLogsInAgain()
+    {
+        Login("ana");
+        appServer.AS_ApplyUpdates("RECONECTAR", "r", 0, out errorCount, ref ownerData);
+        RestartServer();
+        Assert.Equal(new object[] { "r" }, GetRecords("RECONECTAR", "", DBNull.Value));
+    }
+
+    [Fact]
+    public void Job6_ALoginRefusedOnReconnectIsAComException()
+    {
+        Login("");
+        RestartServer();
+        var e = Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("X", "r", 0, out errorCount, ref ownerData));
+        Assert.Equal("Login refused: no user", e.Message);
+    }
+
+    [Fact]
+    public void Job7_ErrorsReachTheClientAsComException()
+    {
+        Login("ana");
+        var fault = Assert.Throws<COMException>(() => GetRecords("NINGUNO", "", DBNull.Value));
+        Assert.Equal("Unknown provider NINGUNO", fault.Message);
+        RestartServer();
+        var lost = Assert.Throws<COMException>(() => client.BuscarFechaServidor());
+        Assert.EndsWith(Inactivity, lost.Message);
+    }
+
+    [Fact]
+    public void Job8_DisposeClosesTheChannel()
+    {
+        Login("ana");
+        client.Dispose();
+        var closed = Assert.Throws<COMException>(() => client.BuscarFechaServidor());
+        Assert.StartsWith(typeof(ObjectDisposedException).FullName, closed.Message);
+    }
+}
