@@ -95,6 +95,7 @@ public class KNmMapefTests : IDisposable
         GetRecords("REGLAS", null, DBNull.Value);
         Assert.Equal(new object[] { "" }, appServer.AS_GetParams("REGLAS", ref ownerData));
         Assert.Equal(new object[] { "" }, appServer.AS_DataRequest("REGLAS", DBNull.Value));
+        Assert.Equal(new object[] { "d" }, appServer.AS_DataRequest("REGLAS", "d"));
         object output;
         Assert.Equal(1, client.Generic(DBNull.Value, out output));
         Assert.Equal(new object[] { "" }, output);
@@ -154,6 +155,21 @@ public class KNmMapefTests : IDisposable
         RestartServer();
         var e = Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("X", "r", 0, out errorCount, ref ownerData));
         Assert.Equal("Login refused: no user", e.Message);
+    }
+
+    [Fact]
+    public void Job6_WritesThatTimeOutAreNotSentAgain()
+    {
+        Login("ana");
+        RestartServer();
+        var update = Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("UNAVEZ", "r", 0, out errorCount, ref ownerData));
+        Assert.EndsWith(Inactivity, update.Message);
+        Assert.Throws<COMException>(() => GetRecords("UNAVEZ", "", DBNull.Value));
+        RestartServer();
+        object output;
+        string error;
+        var sql = Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "delete" }, out output, out error));
+        Assert.EndsWith(Inactivity, sql.Message);
     }
 
     [Fact]

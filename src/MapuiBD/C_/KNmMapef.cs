@@ -56,18 +56,10 @@ namespace KNmMapefBD
                     return (p_data_out);
                 }
             }
-            catch(TimeoutException)
+            catch(TimeoutException excep)
             {
                     InicializaServer();
-                    p_data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                    if ((p_data_out) == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return (p_data_out);
-                }
+                    throw new COMException(excep.GetType().FullName + Message);
             }
             catch (Exception excep)
             {
@@ -130,7 +122,7 @@ namespace KNmMapefBD
             var p_params = new object[1];
             if (!(Data is DBNull))
             {
-                p_params = (object[]) Data;
+                p_params = Data as object[] ?? new object[] { Data };
             }
             else
             {
@@ -477,14 +469,10 @@ namespace KNmMapefBD
                 pDataOUT = pDataOut;
                 return iRetorn;
             }
-            catch (TimeoutException)
+            catch (TimeoutException excep)
             {
                 InicializaServer();
-                Object[] p_dataIn = (object[]) pDataIN;
-                object[] pDataOut;
-                int iRetorn = com.EjecutarSQL(p_dataIn, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return iRetorn;
+                throw new COMException(excep.GetType().FullName + "  " + Message);
             }
             catch (Exception excep)
             {
