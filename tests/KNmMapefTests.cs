@@ -164,7 +164,7 @@ public class KNmMapefTests : IDisposable
         RestartServer();
         var update = Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("UNAVEZ", "r", 0, out errorCount, ref ownerData));
         Assert.EndsWith(Inactivity, update.Message);
-        Assert.Throws<COMException>(() => GetRecords("UNAVEZ", "", DBNull.Value));
+        Assert.Equal("Unknown provider UNAVEZ", Assert.Throws<COMException>(() => GetRecords("UNAVEZ", "", DBNull.Value)).Message);
         RestartServer();
         object output;
         string error;
