@@ -8,7 +8,7 @@ namespace KNmMapefBD
     [Guid("480BBD48-DDF7-4A28-A907-EED496924B3B")] 
     public interface IKNmMapef
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -17,8 +17,8 @@ namespace KNmMapefBD
         private Object g_data_in; 
         private Object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmMapef()
@@ -482,17 +482,17 @@ namespace KNmMapefBD
 
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB) {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<IAppServerContract>(valueA, valueB).Channel;
+        public void Set_Appserver(string host, string port) {
+            g_host = host;
+            g_port = port;
+            com = new KactusDiscovery.ServiceWrapper<IAppServerContract>(host, port).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

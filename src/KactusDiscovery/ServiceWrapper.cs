@@ -6,14 +6,14 @@ using System.ServiceModel.Description;
 
 namespace KactusDiscovery
 {
-    // Opens a session channel of the contract T to the Kactus app server at valueA (host) and valueB (port).
+    // Opens a session channel of the contract T to the Kactus app server at host:port.
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + ":" + valueB + "/");
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + host + ":" + port + "/");
             KnownTypesBehavior.Apply(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
