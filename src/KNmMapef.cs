@@ -30,13 +30,13 @@ namespace KNmMapefBD
             try
             {
                 p_data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if ((p_data_out) == null)
+                if (p_data_out == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return (p_data_out);
+                    return p_data_out;
                 }
             }
             catch (FaultException excep)
@@ -47,13 +47,13 @@ namespace KNmMapefBD
             {
                     InicializaServer();
                     p_data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                    if ((p_data_out) == null)
+                    if (p_data_out == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return (p_data_out);
+                    return p_data_out;
                 }
             }
             catch(TimeoutException excep)
@@ -73,12 +73,12 @@ namespace KNmMapefBD
             {
                 CommandText = "";
             }
-            if ((Params) is DBNull)
+            if (Params is DBNull)
             {
                 Params = "";
             }
             var p_params = new object[1];
-            if ((Params) is object[] && !((Params) is DBNull))
+            if (Params is object[])
             {
                 p_params = (object[]) Params;
             }
@@ -139,7 +139,7 @@ namespace KNmMapefBD
             catch (CommunicationException)
             {
                     InicializaServer();
-                    return com.AS_DataRequest(ProviderName, p_params); ;
+                    return com.AS_DataRequest(ProviderName, p_params);
             }
             catch (TimeoutException excep)
             {
@@ -254,9 +254,8 @@ namespace KNmMapefBD
             try
             {
                 g_data_in = p_data_in;
-                Object[] rep = (Object[])p_data_in;
                 Object[] reply;
-                int iRetorn = com.ProgramLogin(rep, out reply, out p_txtError);
+                int iRetorn = com.ProgramLogin((Object[])p_data_in, out reply, out p_txtError);
                 p_data_out = reply;
                 return iRetorn;
             }
@@ -399,9 +398,7 @@ namespace KNmMapefBD
         {
             try
             {
-                Object[] p_dataIn = (object[])pDataIN;
-                int iRetorn = com.GenerarRMT(p_dataIn);
-                return iRetorn;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException excep)
             {
