@@ -52,7 +52,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job1_LogsInWithTheServersReply()
+    public void LogsInWithTheServersReply()
     {
         object reply;
         string error;
@@ -61,7 +61,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job1_LoginAfterTheServerHasGoneGivesZeroAndTheError()
+    public void LoginAfterTheServerHasGoneGivesZeroAndTheError()
     {
         Login("ana");
         host.Abort();
@@ -73,7 +73,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job2_ReadsThroughAProvider()
+    public void ReadsThroughAProvider()
     {
         Login("ana");
         appServer.AS_ApplyUpdates("LEER", new object[] { 1, "Ana" }, 0, out errorCount, ref ownerData);
@@ -86,7 +86,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job2_ArgumentsAreShapedForTheServer()
+    public void ArgumentsAreShapedForTheServer()
     {
         Login("ana");
         appServer.AS_ApplyUpdates("REGLAS", "r", 0, out errorCount, ref ownerData);
@@ -102,7 +102,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job3_WritesThroughAProvider()
+    public void WritesThroughAProvider()
     {
         Login("ana");
         Assert.Equal(DBNull.Value, appServer.AS_ApplyUpdates("ESCRIBIR", new object[] { 1, "Ana" }, 0, out errorCount, ref ownerData));
@@ -115,7 +115,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job4_CallsTheKactusOperations()
+    public void CallsTheKactusOperations()
     {
         Login("ana");
         object output;
@@ -130,7 +130,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job5_RunsSqlOnTheServer()
+    public void RunsSqlOnTheServer()
     {
         Login("ana");
         object output;
@@ -140,7 +140,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job6_ReconnectsAndLogsInAgain()
+    public void ReconnectsAndLogsInAgain()
     {
         Login("ana");
         appServer.AS_ApplyUpdates("RECONECTAR", "r", 0, out errorCount, ref ownerData);
@@ -149,7 +149,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job6_ALoginRefusedOnReconnectIsAComException()
+    public void ALoginRefusedOnReconnectIsAComException()
     {
         Login("");
         RestartServer();
@@ -158,7 +158,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job6_WritesThatTimeOutAreNotSentAgain()
+    public void WritesThatTimeOutAreNotSentAgain()
     {
         Login("ana");
         RestartServer();
@@ -173,7 +173,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job7_ErrorsReachTheClientAsComException()
+    public void ErrorsReachTheClientAsComException()
     {
         Login("ana");
         var fault = Assert.Throws<COMException>(() => GetRecords("NINGUNO", "", DBNull.Value));
@@ -184,7 +184,7 @@ public class KNmMapefTests : IDisposable
     }
 
     [Fact]
-    public void Job8_DisposeClosesTheChannel()
+    public void DisposeClosesTheChannel()
     {
         Login("ana");
         client.Dispose();
