@@ -371,9 +371,8 @@ namespace KNmMapefBD
         {
             try
             {
-                Object[] arrPrograma = (Object[])pArrPrograma;
                 object[] pDataOut;
-                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
                 pDataOUT = pDataOut;
             }
             catch (FaultException excep)
@@ -422,8 +421,7 @@ namespace KNmMapefBD
         {
             try
             {
-                Object[] p_dataIn = (Object[]) pDataIN;
-                com.AsignaEmpresa(p_dataIn);
+                com.AsignaEmpresa((Object[]) pDataIN);
             }
             catch (FaultException excep)
             {
@@ -447,9 +445,8 @@ namespace KNmMapefBD
         {
             try
             {
-                Object[] p_dataIn = (object[]) pDataIN;
                 object[] pDataOut;
-                 int iRetorn =  com.EjecutarSQL(p_dataIn, out pDataOut, out pStError);
+                 int iRetorn =  com.EjecutarSQL((object[]) pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return iRetorn;
             }
@@ -460,9 +457,8 @@ namespace KNmMapefBD
             catch(CommunicationException)
             {
                 InicializaServer();
-                Object[] p_dataIn = (object[])pDataIN;
                 object[] pDataOut;
-                int iRetorn = com.EjecutarSQL(p_dataIn, out pDataOut, out pStError);
+                int iRetorn = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return iRetorn;
             }
