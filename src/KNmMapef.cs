@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Midas;
 using System.ServiceModel;
-using System.ServiceModel.Configuration;
 using KNmMapefBD.ServiceReference;
 
 namespace KNmMapefBD
